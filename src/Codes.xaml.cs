@@ -39,7 +39,7 @@ namespace SyroRel
       {
         LoadCodes();
         this.lbl_Speicherort.Text = "Speicherort: " + this.m_clParentPage.m_Path_Codes;
-        this.btn_aport.SetIsSelect(false);
+        this.btn_aport.SetIsSelected(false);
         this.btn_delete.IsEnabled = false;
       }
       this.BringIntoView();
@@ -62,7 +62,7 @@ namespace SyroRel
     private void btn_delete_Click(object sender, RoutedEventArgs e)
     {
       this.LV_Code.Items.Remove(this.m_SelectedItem);
-      this.btn_aport.SetIsSelect(true);
+      this.btn_aport.SetIsSelected(true);
     }
 
     private void btn_aport_Click(object sender, RoutedEventArgs e)
@@ -78,7 +78,7 @@ namespace SyroRel
         i++;
       }
       if (SaveCodes.SaveCodeTableToFile(this.m_clParentPage.m_Path_Codes))
-        this.btn_aport.SetIsSelect(false);
+        this.btn_aport.SetIsSelected(false);
       // The reload runs whether or not the save succeeded, so the list then shows the file's
       // contents.
       LoadCodes();
@@ -86,7 +86,7 @@ namespace SyroRel
 
     private void btn_new_Click(object sender, RoutedEventArgs e)
     {
-      this.btn_new.SetIsSelect(true);
+      this.btn_new.SetIsSelected(true);
       System.Windows.Forms.TextBox txt_input = new System.Windows.Forms.TextBox();
       using (TastaturAlpha ta = new TastaturAlpha(txt_input))
       {
@@ -100,7 +100,7 @@ namespace SyroRel
               // Exact, case-sensitive comparison. A duplicate leaves the list unchanged.
               if (Lvi_in_list.CodeName == txt_input.Text)
               {
-                this.btn_new.SetIsSelect(false);
+                this.btn_new.SetIsSelected(false);
                 return;
               }
             }
@@ -110,11 +110,11 @@ namespace SyroRel
             this.LV_Code.SelectedIndex = -1;
             this.LV_Code.Items.Add(new LVI_Code() { CodeName = txt_input.Text });
             this.LV_Code.SelectedIndex = this.LV_Code.Items.Count -1;
-            this.btn_aport.SetIsSelect(true);
+            this.btn_aport.SetIsSelected(true);
           }
         }
       }
-      this.btn_new.SetIsSelect(false);
+      this.btn_new.SetIsSelected(false);
     }
     #endregion
 

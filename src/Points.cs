@@ -13,7 +13,6 @@ using obmeno.WPF.OBMENO_Button;
 using OBMENOMessageBoxen;
 using Util = obmeno.Util;
 using OBMENO_Explorer_WPF;
-using OBMENO_ChangeLog;
 
 namespace SyroRel
 {
