@@ -428,7 +428,7 @@ namespace SyroRel
                 {
                     // Only whole numbers from 0 to 255 are accepted. Anything else keeps the
                     // previous value.
-                    if (!string.IsNullOrEmpty(_txtbox.Text) && Convert.ToInt32(_txtbox.Text) <= 255 && Convert.ToInt32(_txtbox.Text) >= 0)
+                    if (int.TryParse(_txtbox.Text, out int _Value) && _Value <= 255 && _Value >= 0)
                     {
                         _txtbox.Text = _txtbox.Text.Replace(".", ",");
                         return _txtbox.Text;
