@@ -59,6 +59,9 @@ namespace SyroRel
         LVI_Line m_clSelectedItem = null;
         LVI_Line m_clItem = null;
         LVI_Line m_clItem_ToCheck = null;
+        // Keeps btn_aport marked while editing: set when editing begins with unsaved changes (a
+        // delete or an added symbol), or when a picture is chosen, which may have the old name.
+        bool m_bToSave = false;
 
         private List<LVI_Line> m_ListItems = new List<LVI_Line>();
         GridLength m_NewLineHeight = new GridLength(175);
@@ -181,9 +184,10 @@ namespace SyroRel
             else if (btn_Edit.GetIsSelected())
             {
 
-                if (m_clSelectedItem.PathRelative_Pic != m_clItem.PathRelative_Pic)
+                if (m_csFileName != Path.Combine(m_clParentPage.m_csUserSymbolPath, m_clSelectedItem.PathRelative_Pic))
                 {
-                    // The old picture is queued for deletion only when the file name changed.
+                    // The old picture is queued for deletion only when another file was chosen,
+                    // even one with the same name.
                     // Deletion waits until the save, so until then the change can be dropped by
                     // leaving the page.
                     m_csListToDel.Add(Path.Combine(m_clParentPage.m_csUserSymbolPath, m_clParentPage.m_csFolderName_Line_Pic, this.m_clSelectedItem.PathRelative_Pic));
@@ -281,6 +285,8 @@ namespace SyroRel
             }
             else                                        // -----> Grid nach unten fahren
             {
+                m_bToSave = btn_aport.GetIsSelected();
+
                 // This snapshot being non-null is what CheckForModify uses to tell edit mode from
                 // new mode.
                 m_clItem_ToCheck = m_clSelectedItem.CloneLVI();
@@ -373,6 +379,7 @@ namespace SyroRel
             {
                 m_clParentPage.m_WorkingPath = TransferWindow.FileDirectory;
                 m_csFileName = TransferWindow.FileComplete;
+                m_bToSave = true;
                 btn_Pic.Content = TransferWindow.FileName;
                 // Only the file name is kept on the item. The full source path goes into
                 // m_csFileName for the later copy into the temp folder.
@@ -706,12 +713,12 @@ namespace SyroRel
 
         /// <summary>
         /// Returns whether btn_aport should be marked. In new mode this is always true. In edit
-        /// mode it is false only when every compared field matches the selected item. Colour is
-        /// compared through Colorname only.
+        /// mode it is false only when m_bToSave is not set and every compared field matches the
+        /// selected item. Colour is compared through Colorname only.
         /// </summary>
         private bool CheckForModify()
         {
-            if (this.m_clItem_ToCheck == null)
+            if (this.m_clItem_ToCheck == null || m_bToSave)
                 return true;
             else
             {

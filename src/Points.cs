@@ -44,6 +44,12 @@ namespace SyroRel
         private LVI_Points m_clItem_ToCheck = null;
 
         /// <summary>
+        /// Keeps btn_aport marked while editing: set when editing begins with unsaved changes
+        /// (a delete or an added symbol), or when a file is chosen, which may have the old name.
+        /// </summary>
+        private bool m_bToSave = false;
+
+        /// <summary>
         /// This list is bound as ItemsSource in the constructor. A plain List&lt;T&gt; raises no
         /// change notifications, so every add, remove or field change is followed by
         /// LV_Points.Items.Refresh().
@@ -270,11 +276,11 @@ namespace SyroRel
             {
                 // Wenn die Pfade nicht identisch sind, dann neuee Bilder verarbeiten
                 // Zielordner jeweils definieren, um später beim speichern der Tabelle Pfade nur den Dateiname zu übersetzen
-                if (m_clSelectedItem.PathRelative_Pic != m_clItem.PathRelative_Pic)
+                if (m_csFileName_Pic != System.IO.Path.Combine(m_clParentPage.m_csUserSymbolPath, m_clSelectedItem.PathRelative_Pic))
                 {
-                    // Only a changed file name queues the old file for deletion and stages the new
-                    // one. m_clSelectedItem still holds the old names here because they are
-                    // overwritten further down.
+                    // Only another chosen file, even one with the same name, queues the old file
+                    // for deletion and stages the new one. m_clSelectedItem still holds the old
+                    // names here because they are overwritten further down.
                     m_csListToDelPic.Add(System.IO.Path.Combine(
                         m_clParentPage.m_csUserSymbolPath, m_clParentPage.m_csFolderName_Point_Pic, m_clSelectedItem.PathRelative_Pic));
 
@@ -284,10 +290,10 @@ namespace SyroRel
 
                 // Wenn die Pfade nicht identisch sind, dann neuee Symbole verarbeiten
                 // Zielordner jeweils definieren, um später beim speichern der Tabelle Pfade nur den Dateiname zu übersetzen
-                if (m_clSelectedItem.PathRelative_Symbol != m_clItem.PathRelative_Symbol)
+                if (m_csFileName_Symbol != System.IO.Path.Combine(m_clParentPage.m_csUserSymbolPath, m_clSelectedItem.PathRelative_Symbol))
                 {
                     // The same rule applies to symbols: the old file is queued for deletion only
-                    // when the name changed.
+                    // when another file was chosen.
                     m_csListToDelSymbol.Add(System.IO.Path.Combine(
                         m_clParentPage.m_csUserSymbolPath, m_clParentPage.m_csFolderName_Point_Symbols, m_clSelectedItem.PathRelative_Symbol));
 
@@ -446,6 +452,8 @@ namespace SyroRel
             }
             else
             {
+                m_bToSave = btn_aport.GetIsSelected();
+
                 // Im Hintergrund den Wert aus der Listview holen, zum vergleichen bei der Speicherung
                 // um keine Änderungen zu zu lassen, wenn nichts geänder wurde, oder zurück navigiert wird
                 m_clItem_ToCheck = m_clSelectedItem.CloneLVI();
@@ -505,7 +513,7 @@ namespace SyroRel
                 this.btn_Code.Content = tmpERG;
                 m_clItem.Code = tmpERG;
                 // CheckForModify compares all fields with the snapshot, so in edit mode setting a
-                // value back to its original clears the mark again.
+                // value back to its original clears the mark again, unless m_bToSave keeps it.
                 btn_aport.SetIsSelected(CheckForModify());
             }
         }
@@ -605,6 +613,7 @@ namespace SyroRel
                 // The full source path is kept for staging; the item itself stores only the file
                 // name.
                 m_csFileName_Symbol = tmpDialog.FileComplete;
+                m_bToSave = true;
 
                 // The check is case-sensitive, so "ps_a.dxf" becomes "PS_ps_a.dxf".
                 // SaveSymbolToTemp applies the same rule to the file it copies.
@@ -649,6 +658,7 @@ namespace SyroRel
                 // The full source path is kept for SavePicToTemp; the item stores only the file
                 // name.
                 m_csFileName_Pic = tmpDialog.FileComplete;
+                m_bToSave = true;
 
                 btn_Pic.Content = tmpDialog.FileName;
                 m_clItem.PathRelative_Pic = tmpDialog.FileName;
@@ -1093,9 +1103,9 @@ namespace SyroRel
         private bool CheckForModify()
         {
             // No snapshot means a new entry is being built, so every field change counts as a
-            // modification. Otherwise all five fields are compared, with Scale compared as an
-            // exact double.
-            if (m_clItem_ToCheck == null)
+            // modification, as do changes not yet saved or a chosen file (m_bToSave). Otherwise
+            // all five fields are compared, with Scale compared as an exact double.
+            if (m_clItem_ToCheck == null || m_bToSave)
                 return true;
 
             // Wenn Werte gleich, dann 'false', andern-falls 'true' zurückgeben
