@@ -617,13 +617,14 @@ namespace SyroRel
 
             try
             {
-                // A failed copy is only logged. The target is still queued below, so its move will
-                // fail in SavePic and be logged there too.
+                // A failed copy is only logged. The target is not queued, as SavePic would have
+                // nothing to move.
                 File.Copy(m_csFileName, _FileToSave, true);
             }
             catch (Exception ex)
             {
                 obmeno.Util.Logger.writeToLogFile("ERROR: Copy Temp-Pic: " + ex.Message);
+                return;
             }
 
             // Dictionary.Add throws if the same temp path is queued twice. That can happen when a
@@ -656,17 +657,23 @@ namespace SyroRel
             m_csListToDel.Clear();
 
             obmeno.Util.Logger.writeToLogFile("INFO: Move Pic");
-            foreach (var toCopy in m_csDicToCopy)
+            foreach (var toCopy in m_csDicToCopy.ToList())
             {
                 try
                 {
                     File.Move(toCopy.Key, toCopy.Value);
+                    m_csDicToCopy.Remove(toCopy.Key);
                 }
                 catch (Exception ex)
                 {
                     obmeno.Util.Logger.writeToLogFile("ERROR: Move Pic: " + ex.Message);
                 }
             }
+
+            // A picture that could not be moved stays queued in the temp folder, and false keeps
+            // btn_aport selected for another try.
+            if (m_csDicToCopy.Count > 0)
+                return false;
 
             // Only the temp folder removal is caught. Errors from the deletions or from creating
             // the folder propagate to the caller. On a false return the move queue is kept.

@@ -837,12 +837,13 @@ namespace SyroRel
             try
             {
                 // This overwrites an existing temp file. A failed copy is only logged, and the
-                // pair is still queued below.
+                // pair is not queued, as SavePic would have nothing to move.
                 File.Copy(m_csFileName_Pic, csTemp, true);
             }
             catch (System.Exception ex)
             {
                 Util.Logger.writeToLogFile("ERROR: Copy Temp-Pic: " + ex.Message);
+                return;
             }
 
             // --------------------------------------------------
@@ -916,6 +917,7 @@ namespace SyroRel
             catch (System.Exception ex)
             {
                 Util.Logger.writeToLogFile("ERROR: Copy Temp-Symbol: " + ex.Message);
+                return;
             }
 
             // --------------------------------------------------
@@ -960,12 +962,13 @@ namespace SyroRel
             // --------------------------------------------------
 
             Util.Logger.writeToLogFile("INFO: Move Pic");
-            foreach (KeyValuePair<string, string> one in m_csDicToCopyPic)
+            foreach (KeyValuePair<string, string> one in m_csDicToCopyPic.ToList())
             {
                 // Bild aus dem Temp-Ordner in den Zielordner verschieben
                 try
                 {
                     File.Move(one.Key, one.Value);
+                    m_csDicToCopyPic.Remove(one.Key);
                 }
                 catch (System.Exception ex)
                 {
@@ -974,6 +977,11 @@ namespace SyroRel
             }
             
             // --------------------------------------------------
+
+            // A picture that could not be moved stays queued in the temp folder, and false keeps
+            // btn_aport selected for another try.
+            if (m_csDicToCopyPic.Count > 0)
+                return false;
 
             try
             {
@@ -1023,12 +1031,13 @@ namespace SyroRel
             // --------------------------------------------------
 
             Util.Logger.writeToLogFile("INFO: Move Symbols");
-            foreach (KeyValuePair<string, string> one in m_csDicToCopySymbol)
+            foreach (KeyValuePair<string, string> one in m_csDicToCopySymbol.ToList())
             {
                 // Symbol aus dem Temp-Ordner in den Zielordner verschieben
                 try
                 {
                     File.Move(one.Key, one.Value);
+                    m_csDicToCopySymbol.Remove(one.Key);
                 }
                 catch (System.Exception ex)
                 {
@@ -1037,6 +1046,10 @@ namespace SyroRel
             }
             
             // --------------------------------------------------
+
+            // As with pictures, a symbol that could not be moved stays queued and false is returned.
+            if (m_csDicToCopySymbol.Count > 0)
+                return false;
 
             try
             {
