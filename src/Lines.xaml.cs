@@ -337,7 +337,9 @@ namespace SyroRel
                 }
 
                 double _Thickness = 1;
-                double.TryParse(_NewThickness, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out _Thickness);
+                // Text that is no number gives the default 1.
+                if (!double.TryParse(_NewThickness, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out _Thickness))
+                    _Thickness = 1;
 
                 btn_Thickness.Content = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", _Thickness);
                 m_clItem.Width = _Thickness;

@@ -543,8 +543,10 @@ namespace SyroRel
 
             double buf = 1.0;
             // NumberStyles.Any with the invariant culture takes "." as the decimal point and
-            // allows "," as a group separator, so "1,5" is read as 15.
-            Double.TryParse(tmpERG, NumberStyles.Any, CultureInfo.InvariantCulture, out buf);
+            // allows "," as a group separator, so "1,5" is read as 15. Text that is no number
+            // gives the default 1.
+            if (!Double.TryParse(tmpERG, NumberStyles.Any, CultureInfo.InvariantCulture, out buf))
+                buf = 1.0;
 
             // --------------------------------------------------
 
