@@ -405,28 +405,28 @@ namespace SyroRel
 
         private void btn_Color_R_Click(object sender, RoutedEventArgs e)
         {
-            btn_Color_R.Content = this.Tastaur_Color(btn_Color_R.Content.ToString());
+            btn_Color_R.Content = this.Tastatur_Color(btn_Color_R.Content.ToString());
 
             this.UpdateColor(int.Parse(btn_Color_R.Content.ToString()), int.Parse(btn_Color_G.Content.ToString()), int.Parse(btn_Color_B.Content.ToString()));
         }
 
         private void btn_Color_G_Click(object sender, RoutedEventArgs e)
         {
-            btn_Color_G.Content = this.Tastaur_Color(btn_Color_G.Content.ToString());
+            btn_Color_G.Content = this.Tastatur_Color(btn_Color_G.Content.ToString());
 
             this.UpdateColor(int.Parse(btn_Color_R.Content.ToString()), int.Parse(btn_Color_G.Content.ToString()), int.Parse(btn_Color_B.Content.ToString()));
         }
 
         private void btn_Color_B_Click(object sender, RoutedEventArgs e)
         {
-            btn_Color_B.Content = this.Tastaur_Color(btn_Color_B.Content.ToString());
+            btn_Color_B.Content = this.Tastatur_Color(btn_Color_B.Content.ToString());
 
             this.UpdateColor(int.Parse(btn_Color_R.Content.ToString()), int.Parse(btn_Color_G.Content.ToString()), int.Parse(btn_Color_B.Content.ToString()));
         }
 
         #region Tastatur
 
-        string Tastaur_Color(string Text)
+        string Tastatur_Color(string Text)
         {
             System.Windows.Forms.TextBox _txtbox = new System.Windows.Forms.TextBox();
             _txtbox.Text = Text;

@@ -169,7 +169,7 @@ namespace SyroRel
         /// Holt bei auswahlwechsel den Datensatz zum aktuell ausgewählten Element.
         /// Nicht aktiv, wenn ein Datensatz editiert, oder neu angelegt wird.
         /// </summary>
-        private void LV_Line_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void LV_Points_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // Die ListView-Auswahl und somit auch Edit- und Delete-Button nicht sichtbar, wenn ein Symbol editiert oder neu angelegt wird
             if (btn_new.GetIsSelected())
@@ -234,7 +234,7 @@ namespace SyroRel
 
         // --------------------------------------------------
 
-        #region btn_StartAprt_Click
+        #region btn_aport_Click
 
         /// <summary>
         /// Speichert die Punkte in die Punkte-Tabelle
@@ -582,7 +582,7 @@ namespace SyroRel
 
         // --------------------------------------------------
 
-        #region Btn_Symbol_Click
+        #region btn_Symbol_Click
 
         /// <summary>
         /// Symbol mit dem Explorer-Dialog auswählen
@@ -1098,13 +1098,13 @@ namespace SyroRel
             // dass alle Felder vorhanden sein müssen.
             if (!ereg)
             {
-                using (ObmenoMessageBox width =
+                using (ObmenoMessageBox msg =
                     new ObmenoMessageBox(MsgTitle.Hinweis, ButLayout.Ohne_Buttons,
                             "Das Symbol ist nicht vollständig definiert. " + '\n' + '\n' +
                             "Bitte überprüfen sie ihre Eingaben",
                             new System.Drawing.Point(0, 0), new System.Drawing.Size(720, 560)))
                 {
-                    width.ShowDialog();
+                    msg.ShowDialog();
                 }
             }
 
