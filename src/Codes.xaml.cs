@@ -11,7 +11,7 @@ namespace SyroRel
   public class LVI_Code
   {
     public string CodeName { get; set; }
-    public LVI_Code() { new LVI_Code(string.Empty); }
+    public LVI_Code() { }
     public LVI_Code(string _CodeName) { this.CodeName = _CodeName; }
   }
   public partial class Codes : Page

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Forms;
-using System.Windows.Input;
 using System.Globalization;
 using System.IO;
 using obmeno.PaL;
@@ -640,7 +637,7 @@ namespace SyroRel
             // --------------------------------------------------
             // Dialog zur Auswahl des zu ladenden Bildes starten
 
-            string tmpFilter = string.Concat("PNG (*.png)|*.png");
+            string tmpFilter = "PNG (*.png)|*.png";
 
             Transfer tmpDialog = new Transfer();
 
